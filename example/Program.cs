@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 public static class Program
 {
-    // Un asset condiviso: lo stesso brano prosegue da un livello all'altro
+    // One asset shared by both levels, as in the project: the song carries on from one level to the next.
     private static readonly AudioClip LevelSong = Clip("LevelSong", 60);
 
     public static void Main()
