@@ -162,6 +162,8 @@ namespace UnityEngine
             return coroutine;
         }
 
+        public void StopAllCoroutines() => Engine.Coroutines.RemoveAll(c => c.owner == this);
+
         internal void Call(string message, params object[] args)
         {
             try
@@ -307,6 +309,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Abs(float f) => Math.Abs(f);
         public static int Clamp(int value, int min, int max) => Math.Clamp(value, min, max);
         public static bool Approximately(float a, float b) =>
             Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);

@@ -43,7 +43,7 @@ public class GameTests
     [Fact]
     public void MenuOpensCreditsOnCAndTheFirstLevelOnAnyOtherKeyAndCreditsReturn()
     {
-        Play("key C");
+        Play("key C", "key C");
         Assert.Equal(3, Engine.Current);
         Play("key A");
         Assert.Equal(0, Engine.Current);
@@ -66,8 +66,10 @@ public class GameTests
     {
         foreach (var (scene, clip) in new[] { (4, "GameOverClip"), (5, "ThankYouForPlaying") })
         {
+            Play("key A");
             Engine.Load(scene);
-            Play("");
+            Play("key A");
+            Assert.Equal(scene, Engine.Current);
             Assert.Equal(1, Count($"[audio] {clip}"));
             Play("key Space");
             Assert.Equal(0, Engine.Current);
@@ -146,6 +148,8 @@ public class GameTests
         Play("p1 Grab; p2 Grab; enter p1.hand0 GrabPoint", "p1 Grab; p2 Grab");
         Assert.False(player2.IsGrabbing);
         Assert.Same(hand, player1.CurrentManinaColliding);
+        Play("p1 Grab", "p1 Grab; p2 Grab");
+        Assert.False(player2.IsGrabbing);
 
         Play("");
         Assert.False(player1.IsGrabbing);
@@ -232,6 +236,8 @@ public class GameTests
 
         Play("wait 4", "enter Point2 p1; enter Point3 p2", "p1 Lock; p2 Lock", "wait 4");
         Assert.Equal(5, Engine.Current);
+        Play("key A", "", "key A", "wait 4", "enter Point0 p1; enter Point1 p2", "p1 Lock; p2 Lock", "wait 4");
+        Assert.Equal(2, Engine.Current);
     }
 
     [Fact]

@@ -10,7 +10,7 @@ public class Credits : MonoBehaviour
 
     void Update()
     {
-        if (Input.anyKey)
+        if (Input.anyKeyDown)
             SceneManager.LoadScene(0);
     }
 }

@@ -12,7 +12,7 @@ public class Endgame : MonoBehaviour
 
     void Update()
     {
-        if (Input.anyKey)
+        if (Input.anyKeyDown)
             SceneManager.LoadScene(0);
     }
 }

@@ -14,7 +14,10 @@ public class GameManager : Singleton<GameManager>
     {
         CurrentLevel++;
         if (CurrentLevel >= LevelListNames.Count())
+        {
+            CurrentLevel = 0;
             SceneManager.LoadScene("scenes/"+WinSceneName);
+        }
         else
             SceneManager.LoadScene("scenes/" +LevelListNames.ElementAt(CurrentLevel));
     }

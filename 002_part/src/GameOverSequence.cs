@@ -12,7 +12,7 @@ public class GameOverSequence : MonoBehaviour
 
     void Update()
     {
-        if (Input.anyKey)
+        if (Input.anyKeyDown)
             SceneManager.LoadScene(0);
     }
 }

@@ -166,7 +166,7 @@ public class Player : MonoBehaviour
         {
             if (!Mathf.Approximately(0, value))
             {
-                if (_centralSphereRigidbody.angularVelocity.z <= CentralSphereMaxTorque)
+                if (Mathf.Abs(_centralSphereRigidbody.angularVelocity.z) <= CentralSphereMaxTorque)
                 {
                     _centralSphereRigidbody.AddTorque(-value * CentralSphereTorque * Speed);
                 }
@@ -202,6 +202,8 @@ public class Player : MonoBehaviour
 
     public void Release(Player otherPlayer)
     {
+        if (CurrentManinaColliding == null) return;
+
         CanGrab = true;
         otherPlayer.CanGrab = true;
         this.StartCoroutine(CountdownBeforeRestoringPhysicsEngine(this.GraceTimeBeforeSwitchingBackToPhysicEngine));

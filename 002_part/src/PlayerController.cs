@@ -65,30 +65,26 @@ public class PlayerController : MonoBehaviour
             //Player1 scala su
             if (_player1Controls.GetButtonUp("ScaleUp"))
             {
-                if (Player1.IsLocked)
-                    return;
-                Player1.StretchUp();
+                if (!Player1.IsLocked)
+                    Player1.StretchUp();
             }
             //Player1 scala giù
             if (_player1Controls.GetButtonUp("ScaleDown"))
             {
-                if (Player1.IsLocked)
-                    return;
-                Player1.StretchDown();
+                if (!Player1.IsLocked)
+                    Player1.StretchDown();
             }
             //Player2 scala su
             if (_player2Controls.GetButtonUp("ScaleUp"))
             {
-                if (Player2.IsLocked)
-                    return;
-                Player2.StretchUp();
+                if (!Player2.IsLocked)
+                    Player2.StretchUp();
             }
             //Player2 scala giù
             if (_player2Controls.GetButtonUp("ScaleDown"))
             {
-                if (Player2.IsLocked)
-                    return;
-                Player2.StretchDown();   
+                if (!Player2.IsLocked)
+                    Player2.StretchDown();   
             }
 
             if (_player1Controls.GetButtonDown("Lock"))

@@ -49,6 +49,7 @@ public class SplineArea : MonoBehaviour
         var currentPercentage = ((double)CoveredColliders() / this.SpawnedColliders.Count) * 100;
         PercentageCovered += currentPercentage;
         _fumetto.UpdateText(PercentageCovered);
+        this.StopAllCoroutines();
         this.StartCoroutine(CountdownBeforeFadeOutFumetto(8));
     }
 
